@@ -1,0 +1,41 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Collections.Generic;
+using NumericalData.Systems;
+using NumericalData.Exceptions;
+
+namespace App.Statistics{
+  internal static class PropertyStatisticsHelper{
+    internal static Tuple<double[], double[]> ComputeStatistics<T>(List<T> oneDimentionAnswers, List<T> answers, 
+      PropertyInfo[] properties, double[] avgVals, double[] dispVals, int iterIndex) where T : BaseAnswer
+    {
+      while(true){
+        if(iterIndex > oneDimentionAnswers.Count -1){
+          return new Tuple<double[], double[]>(avgVals, dispVals);
+        }
+        var currentProps = properties.SelectMany(property => {
+          double propVal;
+          var converts = double.TryParse(property.GetValue(answers[iterIndex], null).ToString(), out propVal);
+          if(!converts){
+            throw new StatisticsAnswerHasInconvertibleProperties();
+          }
+          return new []{propVal};
+        }).ToArray();
+        var currentAvgVals = avgVals.Select((value, propIndex) => value + currentProps[propIndex]).ToArray();
+        var currentStddVal = dispVals.Select((value, propIndex) => value + Math.Pow(currentProps[propIndex], 2.0)).ToArray();
+        avgVals = currentAvgVals;
+        dispVals = currentStddVal;
+        iterIndex = iterIndex + 1;
+      }
+    }
+    internal static Tuple<double[], double[]> ComputeStatisticsForProperty<T>(List<T> oneDimentionAnswers, 
+      PropertyInfo[] properties, int propertyIndex) where T : BaseAnswer 
+    {
+      var emptyAvgVals = new[]{0.0}.SelectMany(item => properties.Select(property=> item));
+      var emptyDisVals = new[]{0.0}.SelectMany(item => properties.Select(property=> item));
+      return ComputeStatistics(oneDimentionAnswers, oneDimentionAnswers, 
+        properties, emptyAvgVals.ToArray(), emptyDisVals.ToArray(), 0);
+    }
+  }
+}
