@@ -138,7 +138,7 @@ public class SystemsSolvationsStatistics {
     List<List<Systems.DiagnosticsAnswer>>[] localLists;
     localLists =
     Microsoft.FSharp.Collections.SeqModule.ToArray<List<List<Systems.DiagnosticsAnswer>>>(
-      new App.Statistics.SolverBatch.MethodAnswersSequence(minDim, maxDim, methods, 0, null, 0, null));
+      App.Statistics.SolverBatch.MatrixMethodsDiagnoticsResultsForOneSetting(minDim, maxDim, accur, maxIterations, methods, startVectorIsZero));
     for (int i = 0; i <= maxDim - minDim; ++i) {
       for (int j = 0; j <= sysPerDim - 1; ++j) {
         double funcProcess;
@@ -156,7 +156,7 @@ public class SystemsSolvationsStatistics {
       }
     }
     return Microsoft.FSharp.Collections.SeqModule.ToArray<StatisticsContainer>(
-             new App.Statistics.SolverBatch.MethodStatisticsSequence(minDim, methods, localLists, 0, null, 0, null));
+             App.Statistics.SolverBatch.ReturnStatisticsForMethodForOneSetting(minDim, maxDim, accur, maxIterations, methods, startVectorIsZero, false, localLists));
   }
 }
 }

@@ -7,6 +7,15 @@ using NumericalData.Exceptions;
 
 namespace App.Statistics{
   internal static class PropertyStatisticsHelper{
+    internal class TargetNameMatcher : Microsoft.FSharp.Core.FSharpFunc<Tuple<string, NumericalData.GraphEntities.Points, NumericalData.GraphEntities.Points>, bool>{
+      string name;
+      internal TargetNameMatcher(string name){
+        this.name = name;
+      }
+      public override bool Invoke(Tuple<string, NumericalData.GraphEntities.Points, NumericalData.GraphEntities.Points> tuple){
+        return tuple.Item1 == name;
+      }
+    }
     internal static Tuple<double[], double[]> ComputeStatistics<T>(List<T> oneDimentionAnswers, List<T> answers, 
       PropertyInfo[] properties, double[] avgVals, double[] dispVals, int iterIndex) where T : BaseAnswer
     {

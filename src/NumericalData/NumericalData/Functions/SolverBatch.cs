@@ -8,6 +8,60 @@ namespace App.Statistics
 {
     internal static class SolverBatch
     {
+        internal class DiagonalDominanceGenerator : Microsoft.FSharp.Core.OptimizedClosures.FSharpFunc<int, double, NumericalData.SquareMatrix>
+        {
+            public override NumericalData.SquareMatrix Invoke(int dimention, double process)
+            {
+                double[,] values = new double[dimention, dimention];
+                for (int i = 0; i < dimention; i++)
+                {
+                    double offDiagonalSum = 0.0;
+                    for (int j = 0; j < dimention; j++)
+                    {
+                        if (j != i)
+                        {
+                            values[i, j] = NumericalData.Vector.RandomValue(process);
+                            offDiagonalSum += Math.Abs(values[i, j]);
+                        }
+                    }
+                    // strictly greater than the sum of the row's other values
+                    values[i, i] = offDiagonalSum + 1.0 + Math.Abs(NumericalData.Vector.RandomValue(process));
+                }
+                return new NumericalData.SquareMatrix(values);
+            }
+        }
+
+        internal class ActionContinuation<T> : Microsoft.FSharp.Core.FSharpFunc<T, Microsoft.FSharp.Core.Unit>
+        {
+            Action<T> action;
+
+            internal ActionContinuation(Action<T> action)
+            {
+                this.action = action;
+            }
+
+            public override Microsoft.FSharp.Core.Unit Invoke(T result)
+            {
+                action(result);
+                return null;
+            }
+        }
+
+        internal class AsyncSuccessContinuation : ActionContinuation<StatisticsContainer[]>
+        {
+            internal AsyncSuccessContinuation(Action<StatisticsContainer[]> asyncSuccess) : base(asyncSuccess) { }
+        }
+
+        internal class AsyncFailContinuation : ActionContinuation<Exception>
+        {
+            internal AsyncFailContinuation(Action<Exception> asyncFail) : base(asyncFail) { }
+        }
+
+        internal class AsyncCancelContinuation : ActionContinuation<OperationCanceledException>
+        {
+            internal AsyncCancelContinuation(Action<OperationCanceledException> asyncCancel) : base(asyncCancel) { }
+        }
+
         internal static Microsoft.FSharp.Control.FSharpAsync<StatisticsContainer[]> SolveStatisticsAsync(
             int minDimention, int maxDimention, int amountOfSystemsPerDimention, double accuracy, int maxIterations, bool startVectorIsZero,
             Action<int, int, object> intermediateWatcher, object refresher, TraceableIterationMethod[] methods)

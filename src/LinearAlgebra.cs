@@ -1,0 +1,53 @@
+using System;
+
+namespace NumericalData{
+[Serializable]
+public class Vector {
+  internal static Random random = new Random();
+  internal double[] values;
+  public double[] m_values {
+    get {
+      return values;
+    }
+  }
+  public int m_length {
+    get {
+      return values.Length;
+    }
+  }
+  public Vector(double[] vals) {
+    values = vals;
+  }
+  internal static double RandomValue(double process) {
+    lock (random) {
+      return (2.0 * random.NextDouble() - 1.0) * process;
+    }
+  }
+  public static Vector Generate(int dim, double process) {
+    double[] vals;
+    vals = new double[dim];
+    for (int index = 0; index <= dim - 1; ++index) {
+      vals[index] = RandomValue(process);
+    }
+    return new Vector(vals);
+  }
+}
+
+[Serializable]
+public class SquareMatrix {
+  internal double[,] values;
+  public double[,] m_values {
+    get {
+      return values;
+    }
+  }
+  public int m_size {
+    get {
+      return values.GetLength(0);
+    }
+  }
+  public SquareMatrix(double[,] vals) {
+    values = vals;
+  }
+}
+}
