@@ -1,7 +1,6 @@
 using System;
 
 namespace NumericalData{
-[Serializable]
 public class Vector {
   internal static Random random = new Random();
   internal double[] values;
@@ -33,7 +32,6 @@ public class Vector {
   }
 }
 
-[Serializable]
 public class SquareMatrix {
   internal double[,] values;
   public double[,] m_values {

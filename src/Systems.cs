@@ -3,11 +3,9 @@ using NumericalData.Attributes;
 
 namespace NumericalData{
 namespace Systems{
-[Serializable]
 public abstract class BaseAnswer {
 }
 
-[Serializable]
 public class Answer : BaseAnswer {
   internal Vector solution;
   internal int iterations;
@@ -38,7 +36,6 @@ public class Answer : BaseAnswer {
   }
 }
 
-[Serializable]
 public class DiagnosticsAnswer : Answer {
   internal TimeSpan time;
   internal int operations;
@@ -61,7 +58,6 @@ public class DiagnosticsAnswer : Answer {
   }
 }
 
-[Serializable]
 public class SLAE {
   internal SquareMatrix initialMatrix;
   internal Vector initialBVector;
