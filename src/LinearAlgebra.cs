@@ -9,11 +9,6 @@ public class Vector {
       return values;
     }
   }
-  public int m_length {
-    get {
-      return values.Length;
-    }
-  }
   public Vector(double[] vals) {
     values = vals;
   }
@@ -37,11 +32,6 @@ public class SquareMatrix {
   public double[,] m_values {
     get {
       return values;
-    }
-  }
-  public int m_size {
-    get {
-      return values.GetLength(0);
     }
   }
   public SquareMatrix(double[,] vals) {
