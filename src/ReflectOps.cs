@@ -30,11 +30,6 @@ public class ReflectOps {
     string[] workNames;
     object[] attributesPriv;
     attributesPriv = Attribute.GetCustomAttributes(type, typeof(Attributes.SolvationMethodAnalysisWorkName), false);
-    if ((object)(attributesPriv) != null) {
-    }
-    else {
-      throw new ArgumentNullException("array");
-    }
     int length;
     length = attributesPriv.Length;
     string[] names;
@@ -72,11 +67,6 @@ public class SolvationMethodsReflection {
     dict = new Dictionary<string, SolvationMethods.Async.IAsyncSolvable<Systems.DiagnosticsAnswer>>();
     Type[] methodTypes;
     methodTypes = GetAsyncableTraceableIterationMethods();
-    if ((object)(methodTypes) != null) {
-    }
-    else {
-      throw new ArgumentNullException("array");
-    }
     foreach (var methodType in methodTypes) {
       App.Statistics.AnalysisRegistry.RegisterWorkMethod(dict, methodType);
     }
@@ -90,11 +80,6 @@ public class AnswersReflection {
     dict = new Dictionary<string, string>();
     PropertyInfo[] flds;
     flds = GetScannableProperties(ans.GetType());
-    if ((object)(flds) != null) {
-    }
-    else {
-      throw new ArgumentNullException("array");
-    }
     string[] strs;
     int length;
     length = flds.Length;
@@ -118,10 +103,8 @@ public class AnswersReflection {
                                               ansType.GetProperties());
   }
   public static string[] ExecutePropertiesWorkNames(PropertyInfo[] properties) {
-    if ((object)(properties) != null) {
-    }
-    else {
-      throw new ArgumentNullException("array");
+    if (properties == null) {
+      throw new ArgumentNullException("properties");
     }
     object[][] attributesPrivs;
     int length;
@@ -134,11 +117,6 @@ public class AnswersReflection {
       attributeSets[index] = property.GetCustomAttributes(false);
     }
     attributesPrivs = attributeSets;
-    if ((object)(attributesPrivs) != null) {
-    }
-    else {
-      throw new ArgumentNullException("array");
-    }
     length = attributesPrivs.Length;
     string[] names;
     names = new string[length];
