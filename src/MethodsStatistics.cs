@@ -31,10 +31,8 @@ public class StatisticsContainer {
     Microsoft.FSharp.Core.FSharpOption<Tuple<string, GraphEntities.Points, GraphEntities.Points>> tupl;
     tupl = Microsoft.FSharp.Collections.ArrayModule.TryFind(new App.Statistics.PropertyStatisticsHelper.TargetNameMatcher(name),
                                                             tuplesByProperties);
-    if ((object)(tupl) != null) {
-      Microsoft.FSharp.Core.FSharpOption<Tuple<string, GraphEntities.Points, GraphEntities.Points>> tuplPrime;
-      tuplPrime = tupl;
-      return new Tuple<GraphEntities.Points, GraphEntities.Points>(tuplPrime.Value.Item2, tuplPrime.Value.Item3);
+    if (tupl != null) {
+      return new Tuple<GraphEntities.Points, GraphEntities.Points>(tupl.Value.Item2, tupl.Value.Item3);
     }
     return new Tuple<GraphEntities.Points, GraphEntities.Points>(new GraphEntities.Points(), new GraphEntities.Points());
   }

@@ -37,7 +37,7 @@ public class ReflectOps {
     for (int index = 0; index <= length - 1; ++index) {
       object attribute;
       attribute = attributesPriv[index];
-      names[index] = Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<Attributes.SolvationMethodAnalysisWorkName>(attribute).AnalysisName;
+      names[index] = ((Attributes.SolvationMethodAnalysisWorkName)attribute).AnalysisName;
     }
     workNames = names;
     if (workNames.Length == 0) {
