@@ -23,13 +23,13 @@ namespace App.Statistics{
         if(iterIndex > oneDimentionAnswers.Count -1){
           return new Tuple<double[], double[]>(avgVals, dispVals);
         }
-        var currentProps = properties.SelectMany(property => {
+        var currentProps = properties.Select(property => {
           double propVal;
           var converts = double.TryParse(property.GetValue(answers[iterIndex], null).ToString(), out propVal);
           if(!converts){
             throw new StatisticsAnswerHasInconvertibleProperties();
           }
-          return new []{propVal};
+          return propVal;
         }).ToArray();
         var currentAvgVals = avgVals.Select((value, propIndex) => value + currentProps[propIndex]).ToArray();
         var currentStddVal = dispVals.Select((value, propIndex) => value + Math.Pow(currentProps[propIndex], 2.0)).ToArray();
@@ -41,10 +41,10 @@ namespace App.Statistics{
     internal static Tuple<double[], double[]> ComputeStatisticsForProperty<T>(List<T> oneDimentionAnswers, 
       PropertyInfo[] properties, int propertyIndex) where T : BaseAnswer 
     {
-      var emptyAvgVals = new[]{0.0}.SelectMany(item => properties.Select(property=> item));
-      var emptyDisVals = new[]{0.0}.SelectMany(item => properties.Select(property=> item));
+      var emptyAvgVals = new double[properties.Length];
+      var emptyDisVals = new double[properties.Length];
       return ComputeStatistics(oneDimentionAnswers, oneDimentionAnswers, 
-        properties, emptyAvgVals.ToArray(), emptyDisVals.ToArray(), 0);
+        properties, emptyAvgVals, emptyDisVals, 0);
     }
   }
 }
