@@ -143,7 +143,7 @@ namespace App.Statistics
 
                 return answer;
             }
-            catch (Exception exc)
+            catch (Exception)
             {
                 stopwatch.Stop();
 
